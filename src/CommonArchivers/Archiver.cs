@@ -276,6 +276,7 @@ namespace CommonArchivers
 			/// Most flags come in pairs such as ExtractNewFile/ExtractUpdateFile and
 			/// BarWindowOn/BarWindowOff; setting both of one pair gives conflicting instructions.
 			/// </summary>
+			Contents			= 0x0000,	// 書庫の内容を一覧するだけで、フラグなし
 			InitFileUse			= 0x0001,
 			RegardlessInitFile		= 0x0002,
 

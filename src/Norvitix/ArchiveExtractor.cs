@@ -109,7 +109,7 @@ namespace Norvitix
 			}
 			Archiver.Result result = m_archiver.ExecCommand(
 				IntPtr.Zero, command, IntPtr.Zero, 0);
-			if(result != Archiver.Result.Successful){
+			if(result != Archiver.Result.Success){
 				return false;
 			}
 			return true;

@@ -45,11 +45,11 @@ namespace Norvitix
 			do
 			{
 				i++;
-				this.m_extractFolderPath = String.Format(
-					"{0}\\{1}.{2}",
-					System.IO.Path.GetTempPath(),
+				this.m_extractFolderPath = Path.Combine(
+					System.IO.Path.GetTempPath(), String.Format(
+					"{0}.{1}",
 					System.IO.Path.GetFileNameWithoutExtension(Application.ExecutablePath),
-					i.ToString());
+					i.ToString()));
 			} while (Directory.Exists(m_extractFolderPath));
 
 			Directory.CreateDirectory(m_extractFolderPath);
@@ -203,7 +203,7 @@ namespace Norvitix
 			foreach (FileInfo info in fileInfoList)
 			{
 				// 相対パスを取得
-				StringBuilder relativePath = new StringBuilder(info.FullName.Substring(fullFolderPath.Length));
+				StringBuilder relativePath = new StringBuilder(info.FullName.Substring(fullFolderPath.Length)).Replace('/', '\\');
 				// Strips the separator left after the root prefix, so "C:\a\b\x.txt" under "C:\a"
 				// becomes "b\x.txt". Every file lies below the root, so the string is never empty
 				// here.
@@ -536,10 +536,10 @@ namespace Norvitix
 					ArchiveExtractor extractor = new ArchiveExtractor(folderPathRow["FolderPath"].ToString());
 					// Each archive gets its own "Folder<id>" subfolder, which is wiped before each
 					// extraction so only the requested file is inside.
-					string extractFolderPath = String.Format(
-						"{0}\\Folder{1}",
-						this.m_extractFolderPath,
-						folderPathRow["FolderPathId"]);
+					string extractFolderPath = Path.Combine(
+						this.m_extractFolderPath, String.Format(
+						"Folder{0}",
+						folderPathRow["FolderPathId"]));
 
 					if (Directory.Exists(extractFolderPath))
 					{
@@ -555,10 +555,9 @@ namespace Norvitix
 
 					// The extracted file is expected at the subfolder root under its bare file
 					// name, without the archive's inner folders.
-					result = String.Format(
-						"{0}\\{1}",
+					result = Path.Combine(
 						extractFolderPath,
-						Path.GetFileName(filePathRow["FilePath"].ToString()));
+						Path.GetFileName(filePathRow["FilePath"].ToString().Replace('\\', Path.DirectorySeparatorChar)));
 
 					if (!File.Exists(result))
 					{
