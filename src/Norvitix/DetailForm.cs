@@ -468,6 +468,9 @@ namespace Norvitix
 
 			// The tags hold folder ids, though the list is named for file path ids.
 			int[] intArray = (int[])filePathIdList.ToArray(typeof(int));
+			// GetFileFullNameList looks the ids up by binary search, and a sorted list gives them
+			// in display order.
+			Array.Sort( intArray );
 			string[] fileNames = m_mainForm.DiffDataManager.GetFileFullNameList( m_mainForm.DiffDataSet, filePath, intArray );
 			if( fileNames != null && fileNames.Length > 0 )
 			{

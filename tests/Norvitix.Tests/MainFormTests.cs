@@ -10,8 +10,8 @@ using Xunit;
 
 namespace Norvitix.Tests
 {
-	[Collection("Norvitix")]
-	public class MainFormTests : IDisposable
+	/// <summary>Two folders holding a file of each kind, and the main window shown.</summary>
+	public abstract class TwoFolderTests : IDisposable
 	{
 		protected static readonly DateTime T0 = new DateTime(2024, 1, 1, 10, 0, 0);
 		protected static readonly DateTime T1 = new DateTime(2024, 1, 2, 10, 0, 0);
@@ -19,7 +19,7 @@ namespace Norvitix.Tests
 		protected readonly string m_b = Support.NewFolder();
 		protected MainForm m_form;
 
-		public MainFormTests()
+		protected TwoFolderTests()
 		{
 			Support.ResetConfig();
 			// a file of each kind: same, same time other size, newer, older, missing after
@@ -71,7 +71,11 @@ namespace Norvitix.Tests
 			}
 			return item;
 		}
+	}
 
+	[Collection("Norvitix")]
+	public class MainFormTests : TwoFolderTests
+	{
 		[Fact]
 		public void StartShowsAnEmptyListWithItsMenusAndIcon()
 		{

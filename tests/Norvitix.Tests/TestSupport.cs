@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -64,6 +65,33 @@ namespace Norvitix.Tests
 			File.WriteAllText(path, content);
 			File.SetLastWriteTime(path, writeTime);
 			return path;
+		}
+
+		/// <summary>A diff tool that writes each of its arguments on a line of "&lt;tool&gt;.args".</summary>
+		public static string WriteTool(string folder)
+		{
+			string tool = Path.Combine(folder, "tool.sh");
+			File.WriteAllText(tool, "#!/bin/sh\nfor a in \"$@\"; do echo \"$a\"; done > \"$0.args\"\n");
+			Run("chmod", "+x " + tool, folder);
+			return tool;
+		}
+
+		/// <summary>The arguments the tool was started with, or null when it was not started.</summary>
+		public static string[] ToolArguments(string tool, bool started = true)
+		{
+			for (int i = 0; i < (started ? 100 : 5) && !File.Exists(tool + ".args"); i++) System.Threading.Thread.Sleep(100);
+			System.Threading.Thread.Sleep(100);
+			return File.Exists(tool + ".args") ? File.ReadAllLines(tool + ".args") : null;
+		}
+
+		public static void Run(string command, string arguments, string folder)
+		{
+			ProcessStartInfo info = new ProcessStartInfo(command, arguments);
+			info.UseShellExecute = false;
+			info.WorkingDirectory = folder;
+			Process process = Process.Start(info);
+			process.WaitForExit();
+			Assert.Equal(0, process.ExitCode);
 		}
 
 		public static MainForm ShowMainForm()
