@@ -468,8 +468,8 @@ namespace Norvitix
 
 			// The tags hold folder ids, though the list is named for file path ids.
 			int[] intArray = (int[])filePathIdList.ToArray(typeof(int));
-			// GetFileFullNameList looks the ids up by binary search, and a sorted list gives them
-			// in display order.
+			// The selection comes in display order, which a column sort changes, while
+			// GetFileFullNameList finds the ids by binary search.
 			Array.Sort( intArray );
 			string[] fileNames = m_mainForm.DiffDataManager.GetFileFullNameList( m_mainForm.DiffDataSet, filePath, intArray );
 			if( fileNames != null && fileNames.Length > 0 )

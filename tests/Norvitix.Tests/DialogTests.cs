@@ -163,6 +163,86 @@ namespace Norvitix.Tests
 		}
 
 		[Fact]
+		public void OptionsListTheExtensionsAndRejectBadInput()
+		{
+			m_form.ConfigManager.DiffSupportExtension = new Regex(@"(\.TXT)$", RegexOptions.IgnoreCase);
+			m_form.ConfigManager.DiffNotSupportExtension = new Regex(@"(\.BIN|\.DAT)$", RegexOptions.IgnoreCase);
+			ConfigForm form = new ConfigForm(m_form.ConfigManager);
+			form.Show();
+			Application.DoEvents();
+			CheckedListBox list = Support.Field<CheckedListBox>(form, "m_extensionListBox");
+			TextBox extension = Support.Field<TextBox>(form, "m_extensionTextBox");
+			TextBox path = Support.Field<TextBox>(form, "m_diffToolPathTextBox");
+			Button add = Support.Field<Button>(form, "m_extensionAddButton");
+
+			// checked = supported
+			Assert.Equal(new[] { "BIN", "DAT", "TXT" }, list.Items.Cast<string>());
+			Assert.Equal(new[] { "TXT" }, list.CheckedItems.Cast<string>());
+
+			extension.Text = "t.xt";
+			Support.Raise(extension, "OnValidated", EventArgs.Empty);
+			Assert.False(add.Enabled);
+			Assert.NotEqual("", Support.Field<ErrorProvider>(form, "m_extensionErrorProvider").GetError(extension));
+
+			path.Text = m_tool + ".missing";
+			Support.Raise(path, "OnValidated", EventArgs.Empty);
+			Assert.Equal("指定されたパスにファイルが見つかりません", Support.Field<ErrorProvider>(form, "m_pathErrorProvider").GetError(path));
+			path.Text = m_tool;
+			Support.Raise(path, "OnValidated", EventArgs.Empty);
+			Assert.Equal("", Support.Field<ErrorProvider>(form, "m_pathErrorProvider").GetError(path));
+
+			list.SelectedItem = "DAT";
+			Support.Raise(Support.Field<Button>(form, "m_extensionRemoveButton"), "OnClick", EventArgs.Empty);
+			Support.Field<Button>(form, "m_okButton").PerformClick();
+			Assert.Equal(@"(\.BIN)$", m_form.ConfigManager.DiffNotSupportExtension.ToString());
+			form.Close();
+		}
+
+		[Theory]
+		[InlineData("view")]
+		[InlineData("diff")]
+		public void DoubleClickRunsTheDefaultAction(string action)
+		{
+			m_form.Close();
+			Support.SetConfig("DefaultAction", action);
+			Support.SetConfig("DiffToolPath", m_tool);
+			Support.SetConfig("DiffSupportExtension", @"(\.TXT)$");
+			m_form = Support.ShowMainForm();
+			m_form.OpenFolder(m_a, m_b);
+			Row("newer.txt").Selected = true;
+			string shown = null;
+			Support.WhenShown("DetailForm", detail => { shown = detail.Text; detail.Close(); });
+
+			Support.Raise(List, "OnDoubleClick", EventArgs.Empty);
+
+			Assert.Equal(action == "view" ? "newer.txt - Norvitix" : null, shown);
+			Assert.Equal(action == "diff", Support.ToolArguments(m_tool, action == "diff") != null);
+		}
+
+		[Fact]
+		public void MenusAskForTheFoldersAndToolTheyNeed()
+		{
+			MenuItem save = Menu("ファイル", "フォルダ差分を保存"), detail = Menu("表示", "詳細"), compare = Menu("ツール", "比較");
+			Action popup = () =>
+			{
+				foreach (string menu in new[] { "ファイル", "表示", "ツール" }) Support.Call(Menu(menu), "OnPopup", EventArgs.Empty);
+			};
+			Row("newer.txt").Selected = true;
+			popup();
+			Assert.Equal(new[] { true, true, false }, new[] { save.Enabled, detail.Enabled, compare.Enabled });
+
+			SetTool(null, null);
+			m_form.CloseFolder(m_b);
+			Row("newer.txt").Selected = true;
+			popup();
+			Assert.Equal(new[] { false, true, false }, new[] { save.Enabled, detail.Enabled, compare.Enabled });
+
+			m_form.OpenFolder(m_b);
+			popup();
+			Assert.True(compare.Enabled);
+		}
+
+		[Fact]
 		public void OptionsCancelChangesNothing()
 		{
 			Support.WhenShown("ConfigForm", form =>

@@ -37,17 +37,26 @@ namespace Norvitix.Tests
 
 	public static class Support
 	{
-		/// <summary>Puts the shipped settings (Norvitix.exe.config) into the host's config.</summary>
+		/// <summary>Puts the shipped settings (src/Norvitix/App.config) into the host's config.</summary>
 		public static void ResetConfig()
 		{
 			XmlDocument shipped = new XmlDocument();
-			shipped.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Norvitix.exe.config"));
+			shipped.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Norvitix.shipped.config"));
 			XmlDocument host = new XmlDocument();
 			if (File.Exists(ConfigFixture.HostConfig)) host.Load(ConfigFixture.HostConfig);
 			else host.LoadXml("<configuration />");
 			XmlNode old = host.SelectSingleNode("/configuration/appSettings");
 			if (old != null) old.ParentNode.RemoveChild(old);
 			host.DocumentElement.AppendChild(host.ImportNode(shipped.SelectSingleNode("/configuration/appSettings"), true));
+			host.Save(ConfigFixture.HostConfig);
+		}
+
+		/// <summary>Sets one appSettings value in the host's config, as an earlier run would have.</summary>
+		public static void SetConfig(string key, string value)
+		{
+			XmlDocument host = new XmlDocument();
+			host.Load(ConfigFixture.HostConfig);
+			host.SelectSingleNode(string.Format("/configuration/appSettings/add[@key='{0}']/@value", key)).Value = value;
 			host.Save(ConfigFixture.HostConfig);
 		}
 
