@@ -80,7 +80,13 @@ static struct archive *open_reader(const char *file_name)
 	return reader;
 }
 
-/* the member's name with '/' separators and no leading separator */
+/* a member's name as it is compared: '/' separators and no leading separator */
+static void to_member_name(char *name)
+{
+	to_slashes(name);
+	while (name[0] == '/') memmove(name, name + 1, strlen(name));
+}
+
 static char *member_name(struct archive_entry *entry)
 {
 	const char *name = archive_entry_pathname_utf8(entry);
@@ -88,8 +94,7 @@ static char *member_name(struct archive_entry *entry)
 
 	if (name == NULL) name = archive_entry_pathname(entry);
 	result = strdup(name != NULL ? name : "");
-	to_slashes(result);
-	while (result[0] == '/') memmove(result, result + 1, strlen(result));
+	to_member_name(result);
 	return result;
 }
 
@@ -152,7 +157,8 @@ static int next_word(const char **line, char *word, size_t size, int *quoted)
 
 static int write_member(struct archive *reader, const char *folder, const char *name)
 {
-	const char *bare_name = strrchr(name, '/') != NULL ? strrchr(name, '/') + 1 : name;
+	const char *last_separator = strrchr(name, '/');
+	const char *bare_name = last_separator != NULL ? last_separator + 1 : name;
 	size_t length = strlen(folder);
 	char *path = malloc(length + strlen(bare_name) + 2);
 	const void *block;
@@ -228,7 +234,7 @@ int API()(void *hwnd, const char *command_line, char *output, unsigned int size)
 		} else if (folder == NULL && value[0] != '\0' && value[strlen(value) - 1] == '/') {
 			folder = value;
 		} else {
-			while (value[0] == '/') memmove(value, value + 1, strlen(value));
+			to_member_name(value);
 			members[count++] = value;
 		}
 	}
