@@ -39,6 +39,7 @@ namespace Norvitix.Tests
 
 		public virtual void Dispose()
 		{
+			Support.StopWaiting();
 			// closing a shown form disposes it
 			if (!m_form.IsDisposed) m_form.Close();
 			Directory.Delete(m_a, true);

@@ -140,7 +140,7 @@ namespace Norvitix.Tests
 		/// </summary>
 		public static void WhenShown(string typeName, Action<Form> action)
 		{
-			Timer timer = new Timer();
+			Timer timer = s_waiting = new Timer();
 			timer.Interval = 100;
 			timer.Tick += delegate
 			{
@@ -156,6 +156,14 @@ namespace Norvitix.Tests
 				}
 			};
 			timer.Start();
+		}
+
+		private static Timer s_waiting;
+
+		/// <summary>Stops the last WhenShown timer, so that it does not outlive the test whose form did not show.</summary>
+		public static void StopWaiting()
+		{
+			if (s_waiting != null) s_waiting.Dispose();
 		}
 
 		/// <summary>The text of each cell of each row of a list view.</summary>
