@@ -147,7 +147,14 @@ namespace Norvitix
 				m_distLinkLabel.LinkVisited = true;
 
 				// ブラウザを起動して URL を表示する
-				Process.Start(url);
+				if(Environment.OSVersion.Platform == PlatformID.Win32NT)
+				{
+					Process.Start(url);
+				}
+				else
+				{
+					Process.Start("xdg-open", url);
+				}
 			}
 		}
 

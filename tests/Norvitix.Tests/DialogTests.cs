@@ -259,23 +259,35 @@ namespace Norvitix.Tests
 		}
 
 		[Fact]
-		public void AboutShowsProductVersionCopyrightAndLink()
+		public void AboutShowsProductVersionCopyrightAndOpensTheLinkInTheBrowser()
 		{
+			string browser = Support.WriteTool(m_a, "xdg-open");
+			string path = Environment.GetEnvironmentVariable("PATH");
+			Environment.SetEnvironmentVariable("PATH", m_a + Path.PathSeparator + path);
 			string[] texts = null;
-			object link = null;
+			LinkLabel link = null;
 			Support.WhenShown("AboutForm", form =>
 			{
 				texts = new[] { Support.Field<Label>(form, "m_versionLabel").Text, Support.Field<Label>(form, "m_authorLabel").Text };
-				link = Support.Field<LinkLabel>(form, "m_distLinkLabel").Links[0].LinkData;
+				link = Support.Field<LinkLabel>(form, "m_distLinkLabel");
+				Support.Raise(link, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0]));
 				form.Close();
 			});
 
-			Menu("ヘルプ", "バージョン情報").PerformClick();
+			try
+			{
+				Menu("ヘルプ", "バージョン情報").PerformClick();
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PATH", path);
+			}
 
 			Assert.Equal("Norvitix Version 1.0.0", texts[0]);
 			Assert.Equal(((AssemblyCopyrightAttribute)typeof(MainForm).Assembly.GetCustomAttribute(typeof(AssemblyCopyrightAttribute))).Copyright, texts[1]);
 			Assert.StartsWith("Copyright", texts[1]);
-			Assert.StartsWith("http://", (string)link);
+			Assert.True(link.LinkVisited);
+			Assert.Equal(new[] { "http://downloads.example/soft/archive-tool.html" }, Support.ToolArguments(browser));
 		}
 
 		[Fact]

@@ -76,10 +76,10 @@ namespace Norvitix.Tests
 			return path;
 		}
 
-		/// <summary>A diff tool that writes each of its arguments on a line of "&lt;tool&gt;.args".</summary>
-		public static string WriteTool(string folder)
+		/// <summary>A tool that writes each of its arguments on a line of "&lt;tool&gt;.args".</summary>
+		public static string WriteTool(string folder, string name = "tool.sh")
 		{
-			string tool = Path.Combine(folder, "tool.sh");
+			string tool = Path.Combine(folder, name);
 			File.WriteAllText(tool, "#!/bin/sh\nfor a in \"$@\"; do echo \"$a\"; done > \"$0.args\"\n");
 			Run("chmod", "+x " + tool, folder);
 			return tool;
