@@ -313,15 +313,15 @@ namespace CommonArchivers
 		public static extern ushort UnlhaGetSubVersion();									// WORD					UnlhaGetSubVersion();
 
 		[DllImport("unlha32.dll")]
-		public static extern int UnlhaExtractMem(nint hwndParent, string cmdLine,				// int					UnlhaExtractMem( HWND hwndParent, LPCSTR cmdLine, LPVOID* buffer, DWORD size, time_t* time, WORD* attr, DWORD* writeSize);
-			out byte[] buffer, uint size,
+		public static extern int UnlhaExtractMem(nint hwndParent, string cmdLine,				// int					UnlhaExtractMem( HWND hwndParent, LPCSTR cmdLine, LPBYTE buffer, DWORD size, time_t* time, WORD* attr, DWORD* writeSize);
+			[Out] byte[] buffer, uint size,
 			out long time,
 			out ushort attr,
 			out uint writeSize);
 
 		[DllImport("unlha32.dll")]
-		public static extern int UnlhaCompressMem(nint hwndParent, string cmdLine,				// int					UnlhaCompressMem( HWND hwndParent, LPCSTR cmdLine, LPVOID* buffer, DWORD size, time_t* time, WORD* attr, DWORD* writeSize);
-			ref byte[] buffer, uint size,
+		public static extern int UnlhaCompressMem(nint hwndParent, string cmdLine,				// int					UnlhaCompressMem( HWND hwndParent, LPCSTR cmdLine, LPBYTE buffer, DWORD size, time_t* time, WORD* attr, DWORD* writeSize);
+			[In, Out] byte[] buffer, uint size,
 			ref long time,
 			ref ushort attr,
 			out uint writeSize);
