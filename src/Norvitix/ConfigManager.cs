@@ -40,8 +40,8 @@ namespace Norvitix
 		}
 
 		/// <summary>
-		/// The finalizer also saves, so settings reach the config file even when Dispose is never
-		/// called; it then runs Save on the finalizer thread.
+		/// The finalizer does not save: Save can throw, and an exception on the finalizer thread
+		/// ends the process. Settings reach the config file only through Dispose.
 		/// </summary>
 		~ConfigManager()
 		{
@@ -59,12 +59,14 @@ namespace Norvitix
 		}
 
 		/// <summary>
-		/// Both paths only persist settings; there is no unmanaged state to free, so the disposing
-		/// flag is ignored.
+		/// Only Dispose persists settings; there is no unmanaged state to free.
 		/// </summary>
 		protected virtual void Dispose( bool disposing )
 		{
-			Save();
+			if( disposing )
+			{
+				Save();
+			}
 		}
 
 		#endregion

@@ -251,7 +251,7 @@ namespace Norvitix
 
 		private void OnDetailFormClosing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			Rectangle rect = new Rectangle( this.Location, this.Size );
+			Rectangle rect = this.WindowState == FormWindowState.Normal ? new Rectangle( this.Location, this.Size ) : this.RestoreBounds;
 			ConfigManager configManager = m_mainForm.ConfigManager;
 			configManager.DetailFormRectangle = rect;
 		}

@@ -96,6 +96,7 @@ namespace Norvitix
 			if (this.m_extractFolderPath.Length > 0)
 			{
 				Directory.Delete(this.m_extractFolderPath, true);
+				this.m_extractFolderPath = "";
 			}
 		}
 		#endregion
@@ -274,8 +275,8 @@ namespace Norvitix
 
 			// フォルダパス登録
 			DataTable folderPathTable = ds.Tables["FolderPathTable"];
-			// The folder row is added before the archive is opened, so if opening fails the row
-			// stays without any file rows.
+			// The folder row is added before the archive is opened and removed again if opening
+			// fails.
 			DataRow newFolderRow = folderPathTable.NewRow();
 			newFolderRow["FolderPathId"] = this.m_lastFolderPathId++;
 			newFolderRow["FolderPath"] = fullArchivePath;
@@ -298,6 +299,7 @@ namespace Norvitix
 				Archiver.OpenMode.Contents);
 			if (handle == IntPtr.Zero)
 			{
+				folderPathTable.Rows.Remove(newFolderRow);
 				return false;
 			}
 
@@ -308,9 +310,9 @@ namespace Norvitix
 					// ファイル名を取得
 					StringBuilder fileName = new StringBuilder(1024);
 					archiver.GetFileName(handle, fileName, fileName.Capacity);
-					// Archive entries may use '/' separators; converting to '\\' lets them match
-					// relative paths from normal folders.
-					StringBuilder relativePath = fileName.Replace('/', '\\');
+					// Archive entries may use '/' separators; converting a copy to '\\' lets them
+					// match relative paths from normal folders.
+					StringBuilder relativePath = new StringBuilder(fileName.ToString()).Replace('/', '\\');
 					while (relativePath[0] == '\\')
 					{
 						relativePath.Remove(0, 1);

@@ -109,9 +109,8 @@ namespace Norvitix
         }
 
         m_stream.Write("\"");
-        // Values are wrapped in double quotes but inner quotes are not doubled, so text containing
-        // " breaks the CSV field.
-        m_stream.Write(m_fieldTexts[i]);
+        // Values are wrapped in double quotes and inner quotes are doubled.
+        m_stream.Write(m_fieldTexts[i] != null ? m_fieldTexts[i].Replace("\"", "\"\"") : null);
         m_stream.Write("\"");
       }
 

@@ -318,6 +318,10 @@ namespace Norvitix
 					MessageBoxButtons.OK,
 					MessageBoxIcon.Error);
 			}
+			else
+			{
+				ps.Dispose();
+			}
 		}
 
 		/// <summary>
@@ -1115,7 +1119,8 @@ namespace Norvitix
 		/// </summary>
 		private void OnMainFormClosing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			Rectangle rec = new Rectangle(this.Location, this.Size);
+			// A minimized or maximized window keeps its normal bounds in RestoreBounds.
+			Rectangle rec = this.WindowState == FormWindowState.Normal ? new Rectangle(this.Location, this.Size) : this.RestoreBounds;
 			m_configManager.MainFormRectangle = rec;
 		}
 

@@ -63,6 +63,8 @@ namespace Norvitix.Tests
 			// same size and time as the folder's copy
 			Assert.All(list.Items.Cast<ListViewItem>(), item => Assert.Equal("= " + T0.ToString(), item.SubItems[2].Text));
 			Assert.All(list.Items.Cast<ListViewItem>(), item => Assert.Equal(0, item.StateImageIndex));
+			// the member keeps the name the archive gives it
+			Assert.Contains("sub/b.txt", m_form.DiffDataSet.Tables["FileInfoTable"].Rows.Cast<DataRow>().Select(row => row["FilePath"].ToString()));
 
 			string[] files = m_form.DiffDataManager.GetFileFullNameList(m_form.DiffDataSet, "sub\\b.txt", null);
 

@@ -316,5 +316,22 @@ namespace Norvitix.Tests
 			Assert.True(config.DefaultActionIsView);
 			Assert.True(config.DetailFormRectangle.IsEmpty);
 		}
+
+		[Fact]
+		public void AConfigManagerThatIsNotDisposedSavesNothingFromTheFinalizer()
+		{
+			byte[] saved = File.ReadAllBytes(ConfigFixture.HostConfig);
+			File.Delete(ConfigFixture.HostConfig);
+			try
+			{
+				// what the finalizer thread runs, where an exception would end the program
+				Support.Call(m_form.ConfigManager, "Finalize");
+				Assert.False(File.Exists(ConfigFixture.HostConfig));
+			}
+			finally
+			{
+				File.WriteAllBytes(ConfigFixture.HostConfig, saved);
+			}
+		}
 	}
 }

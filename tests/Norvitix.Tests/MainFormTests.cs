@@ -197,6 +197,7 @@ namespace Norvitix.Tests
 		[Fact]
 		public void SavedLinesGiveTheStateOfEachCopy()
 		{
+			Support.WriteFile(m_a, "say\"hi\".txt", "abc", T0);
 			m_form.OpenFolder(m_a, m_b);
 			string file = Path.Combine(m_a, "diff.unknown");
 
@@ -210,12 +211,14 @@ namespace Norvitix.Tests
 				"\"相違あり\",\"sized.txt\",\"{0}\",\"不明\",\"{0}\"",
 				"\"相違あり\",\"older.txt\",\"{1}\",\"遡行\",\"{0}\"",
 				"\"欠損あり\",\"onlyA.dat\",\"{0}\",\"削除\",\"\"",
-				"\"欠損あり\",\"sub\\onlyB.txt\",\"\",\"追加\",\"{0}\"" };
+				"\"欠損あり\",\"sub\\onlyB.txt\",\"\",\"追加\",\"{0}\"",
+				// a quote inside a field is doubled
+				"\"欠損あり\",\"say\"\"hi\"\".txt\",\"{0}\",\"削除\",\"\"" };
 			foreach (string line in expected)
 			{
 				Assert.Contains(string.Format(line, T0, T1, T0.AddMilliseconds(500)), lines);
 			}
-			Assert.Equal(7, lines.Length);
+			Assert.Equal(8, lines.Length);
 		}
 	}
 }
