@@ -23,8 +23,6 @@ namespace Norvitix.Tests
 
 		public void Dispose()
 		{
-			GC.Collect();
-			GC.WaitForPendingFinalizers();
 			if (m_original != null) File.WriteAllBytes(HostConfig, m_original);
 			else File.Delete(HostConfig);
 		}
