@@ -402,9 +402,9 @@ namespace Norvitix
 					item.ForeColor = m_configManager.DefaultColor;
 				}
 
-				// Once the state is 2 it stays 2. It only becomes 1 while it is still 0. A missing
-				// copy therefore outranks a timestamp or size difference anywhere in the row.
-				int stievoType = 0; // 差分状態(0:なし 1:相違 2:欠損)
+				// Once the state is New it stays New. It only becomes Modified while it is still None.
+				// A missing copy therefore outranks a timestamp or size difference anywhere in the row.
+				int diffStatus = (int)eCompareStatus.None; // 差分状態(0:なし 1:相違 2:欠損)
 				DataRow prevFileInfoRow = null;
 				for(int j = 0; j < folderPathTable.Count; j++)
 				{
@@ -427,7 +427,7 @@ namespace Norvitix
 						{
 							state.Append("-");
 						}
-						stievoType = 2;
+						diffStatus = (int)eCompareStatus.New;
 						prevFileInfoRow = null;
 					}
 					else
@@ -447,7 +447,7 @@ namespace Norvitix
 							if(prevFileInfoRow == null)
 							{
 								state.Append("+");
-								stievoType = 2;
+								diffStatus = (int)eCompareStatus.New;
 							}
 							else
 							{
@@ -468,18 +468,18 @@ namespace Norvitix
 									else
 									{
 										state.Append("?");
-										if(stievoType == 0) stievoType = 1;
+										if(diffStatus == (int)eCompareStatus.None) diffStatus = (int)eCompareStatus.Modified;
 									}
 								}
 								else if(diffTi.TotalSeconds > 0)
 								{
 									state.Append("<");
-									if(stievoType == 0) stievoType = 1;
+									if(diffStatus == (int)eCompareStatus.None) diffStatus = (int)eCompareStatus.Modified;
 								}
 								else
 								{
 									state.Append(">");
-									if(stievoType == 0) stievoType = 1;
+									if(diffStatus == (int)eCompareStatus.None) diffStatus = (int)eCompareStatus.Modified;
 								}
 							}
 
@@ -495,7 +495,7 @@ namespace Norvitix
 					item.SubItems.Add(state.ToString());
 				}
 
-				item.StateImageIndex = stievoType;
+				item.StateImageIndex = diffStatus;
 			}
 
 			// A width of -1 sizes each column to its content. The name column then gets two font
@@ -598,7 +598,7 @@ namespace Norvitix
 				
 				// As in the list view, "欠損あり" is never replaced once set, and "相違あり" is only set
 				// while the summary is still empty.
-				string stievo = "";	// 状態(欠損あり 相違あり)
+				string diffSummary = "";	// 状態(欠損あり 相違あり)
 				DataRow prevFileInfoRow = null;
 				for(int j = 0; j < folderPathTable.Count; j++)
 				{
@@ -619,7 +619,7 @@ namespace Norvitix
 						{
 							state = "削除";
 						}
-						stievo = "欠損あり";
+						diffSummary = "欠損あり";
 						prevFileInfoRow = null;
 					}
 					else
@@ -638,7 +638,7 @@ namespace Norvitix
 							if(prevFileInfoRow == null)
 							{
 								state = "追加";
-								stievo = "欠損あり";
+								diffSummary = "欠損あり";
 							}
 							else
 							{
@@ -654,18 +654,18 @@ namespace Norvitix
 									else
 									{
 										state = "不明";
-										if(stievo == "") stievo = "相違あり";
+										if(diffSummary == "") diffSummary = "相違あり";
 									}
 								}
 								else if(diffDt.TotalSeconds > 0)
 								{
 									state = "更新";
-									if(stievo == "") stievo = "相違あり";
+									if(diffSummary == "") diffSummary = "相違あり";
 								}
 								else
 								{
 									state = "遡行";
-									if(stievo == "") stievo = "相違あり";
+									if(diffSummary == "") diffSummary = "相違あり";
 								}
 							}
 							ti = dt.ToString();
@@ -683,7 +683,7 @@ namespace Norvitix
 
 				// The summary is written into field 0 after all folders are compared, because it
 				// depends on every column.
-				diffExporter.SetField(0, stievo);
+				diffExporter.SetField(0, diffSummary);
 				diffExporter.CloseLine();
 			}
 			
