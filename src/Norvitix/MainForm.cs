@@ -373,7 +373,7 @@ namespace Norvitix
 					case DiffDataManager.FileStoreType.Normal:
 						folderPath.Append("\\");
 						break;
-					case DiffDataManager.FileStoreType.Archive:;
+					case DiffDataManager.FileStoreType.Archive:
 						// nothing
 						break;
 				}
@@ -575,7 +575,7 @@ namespace Norvitix
 					case DiffDataManager.FileStoreType.Normal:
 						folderPath.Append("\\");
 						break;
-					case DiffDataManager.FileStoreType.Archive:;
+					case DiffDataManager.FileStoreType.Archive:
 						// nothing
 						break;
 				}
@@ -676,9 +676,9 @@ namespace Norvitix
 
 					if(j > 0)
 					{
-						diffExporter.SetField(j * 2 - 1 + 2, state.ToString());
+						diffExporter.SetField(j * 2 - 1 + 2, state);
 					}
-					diffExporter.SetField(j * 2 - 1 + 3, ti.ToString());
+					diffExporter.SetField(j * 2 - 1 + 3, ti);
 				}
 
 				// The summary is written into field 0 after all folders are compared, because it
@@ -1271,15 +1271,12 @@ namespace Norvitix
 			// The form edits the same ConfigManager instance that the main form holds. The list is
 			// rebuilt afterwards so that changed extension patterns and colors are applied to
 			// existing rows.
-			ConfigManager configValue = m_configManager;
-			
 			// フォームを生成
-			ConfigForm configForm = new ConfigForm(configValue);
+			ConfigForm configForm = new ConfigForm(m_configManager);
 			DialogResult result = configForm.ShowDialog();
 			if(result != System.Windows.Forms.DialogResult.OK) return;
 
 			// コンフィグのデータを更新
-			m_configManager = configValue;
 			m_popupDetailMenuItem.DefaultItem = m_configManager.DefaultActionIsView;
 			m_popupDiffMenuItem.DefaultItem = m_configManager.DefaultActionIsDiff;
 			SetDiffListView();
