@@ -460,18 +460,17 @@ namespace Norvitix
 			Cursor.Current = Cursors.WaitCursor;
 			m_statusBar.Text = "ファイル比較ツール 起動中...";
 
-			ArrayList filePathIdList = new ArrayList();
+			ArrayList folderPathIdList = new ArrayList();
 			foreach( ListViewItem item in this.m_folderListView.SelectedItems )
 			{
-				filePathIdList.Add( (int)item.Tag );
+				folderPathIdList.Add( (int)item.Tag );
 			}
 
-			// The tags hold folder ids, though the list is named for file path ids.
-			int[] intArray = (int[])filePathIdList.ToArray(typeof(int));
+			int[] folderPathIds = (int[])folderPathIdList.ToArray(typeof(int));
 			// The selection comes in display order, which a column sort changes, while
 			// GetFileFullNameList finds the ids by binary search.
-			Array.Sort( intArray );
-			string[] fileNames = m_mainForm.DiffDataManager.GetFileFullNameList( m_mainForm.DiffDataSet, filePath, intArray );
+			Array.Sort( folderPathIds );
+			string[] fileNames = m_mainForm.DiffDataManager.GetFileFullNameList( m_mainForm.DiffDataSet, filePath, folderPathIds );
 			if( fileNames != null && fileNames.Length > 0 )
 			{
 				m_mainForm.ExecuteDiff( filePath, fileNames );
