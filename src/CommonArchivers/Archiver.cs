@@ -12,9 +12,8 @@ namespace CommonArchivers
 	public class Archiver
 	{
 		#region constructor
-		public Archiver() : base()
+		public Archiver()
 		{
-			return;
 		}
 		#endregion constructor
 

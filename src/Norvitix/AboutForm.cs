@@ -84,7 +84,7 @@ namespace Norvitix
 			this.m_distLinkLabel.TabStop = true;
 			this.m_distLinkLabel.Text = "最新版配布サイト";
 			this.m_distLinkLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-			this.m_distLinkLabel.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.OnDistLinkLableClicked);
+			this.m_distLinkLabel.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.OnDistLinkLabelClicked);
 			// 
 			// m_distLinkToolTip
 			// 
@@ -137,7 +137,7 @@ namespace Norvitix
 			Close();
 		}
 
-		private void OnDistLinkLableClicked(object sender, LinkLabelLinkClickedEventArgs e)
+		private void OnDistLinkLabelClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
 			// クリックされたリンク情報から URL を取り出す
 			string url = e.Link.LinkData as string;

@@ -71,7 +71,7 @@ namespace Norvitix
 
 		#endregion
 
-		#region public methd
+		#region public method
 
 		/// <summary>
 		/// Rewrites the appSettings entries in "&lt;exe&gt;.config" in place, keeping every other
@@ -123,7 +123,7 @@ namespace Norvitix
 			XmlNode node = doc.SelectSingleNode( xpath );
 			if ( node == null )
 			{
-				XmlElement el = (XmlElement)doc.CreateElement( "add" );
+				XmlElement el = doc.CreateElement( "add" );
 				XmlAttribute attr;
 			
 				attr = doc.CreateAttribute( "key" );
@@ -134,7 +134,7 @@ namespace Norvitix
 				attr.Value = newVal;
 				el.Attributes.Append( attr );
 
-				XmlNode root = (XmlNode)doc["configuration"]["appSettings"];
+				XmlNode root = doc["configuration"]["appSettings"];
 				root.AppendChild( el );
 			}
 			else 
