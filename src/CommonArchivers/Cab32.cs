@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.InteropServices;
 
 namespace CommonArchivers;
@@ -11,7 +12,7 @@ public class Cab32 : Archiver
 {
     #region API
 
-    [DllImport(dllName: "cab32.dll")]
+    [DllImport("cab32.dll")]
     public static extern ushort CabGetVersion();
 
     [DllImport("cab32.dll")]
@@ -37,13 +38,13 @@ public class Cab32 : Archiver
 
     /// <summary>
     /// Overloads differ only in how output is passed: a StringBuilder receives text from the
-    /// library, while an nint lets the caller supply its own buffer or a null pointer.
+    /// library, while an IntPtr lets the caller supply its own buffer or a null pointer.
     /// </summary>
     [DllImport("cab32.dll")]
-    public static extern Result Cab(nint hwnd, string cmdLine, System.Text.StringBuilder output, uint size);
+    public static extern Result Cab(IntPtr hwnd, string cmdLine, System.Text.StringBuilder output, uint size);
 
     [DllImport("cab32.dll")]
-    public static extern Result Cab(nint hwnd, string cmdLine, nint output, uint size);
+    public static extern Result Cab(IntPtr hwnd, string cmdLine, IntPtr output, uint size);
 
     [DllImport("cab32.dll")]
     public static extern bool CabCheckArchive(string fileName, CheckMode mode);
@@ -55,110 +56,110 @@ public class Cab32 : Archiver
     public static extern bool CabQueryFunctionList(IsarcFuncNo funcNo);
 
     [DllImport("cab32.dll")]
-    public static extern bool CabConfigDialog(nint hwnd, System.Text.StringBuilder comBuffer, ConfigMode mode);
+    public static extern bool CabConfigDialog(IntPtr hwnd, System.Text.StringBuilder comBuffer, ConfigMode mode);
 
     [DllImport("cab32.dll")]
-    public static extern bool CabSetOwnerWindow(nint hwnd);
+    public static extern bool CabSetOwnerWindow(IntPtr hwnd);
 
     [DllImport("cab32.dll")]
     public static extern bool CabClearOwnerWindow();
 
     [DllImport("cab32.dll")]
-    public static extern bool CabSetOwnerWindowEx(nint hwnd, ArchiverProc arcProc);
+    public static extern bool CabSetOwnerWindowEx(IntPtr hwnd, ArchiverProc arcProc);
 
     [DllImport("cab32.dll")]
-    public static extern bool CabKillOwnerWindowEx(nint hwnd);
+    public static extern bool CabKillOwnerWindowEx(IntPtr hwnd);
 
     [DllImport("cab32.dll")]
-    public static extern nint CabOpenArchive(nint hwnd, string fileName, OpenMode mode);
+    public static extern IntPtr CabOpenArchive(IntPtr hwnd, string fileName, OpenMode mode);
 
     [DllImport("cab32.dll")]
-    public static extern int CabCloseArchive(nint harc);
+    public static extern int CabCloseArchive(IntPtr harc);
 
     /// <summary>
-    /// The ref overload fills a managed IndividualInfo; the nint overload expects caller-allocated
+    /// The ref overload fills a managed IndividualInfo; the IntPtr overload expects caller-allocated
     /// memory laid out the same way.
     /// </summary>
     [DllImport("cab32.dll")]
-    public static extern Result CabFindFirst(nint harc, string wildName, ref IndividualInfo subInfo);
+    public static extern Result CabFindFirst(IntPtr harc, string wildName, ref IndividualInfo subInfo);
 
     [DllImport("cab32.dll")]
-    public static extern Result CabFindFirst(nint harc, string wildName, nint subInfo);
+    public static extern Result CabFindFirst(IntPtr harc, string wildName, IntPtr subInfo);
 
     [DllImport("cab32.dll")]
-    public static extern Result CabFindNext(nint harc, ref IndividualInfo subInfo);
+    public static extern Result CabFindNext(IntPtr harc, ref IndividualInfo subInfo);
 
     [DllImport("cab32.dll")]
-    public static extern Result CabFindNext(nint harc, nint subInfo);
+    public static extern Result CabFindNext(IntPtr harc, IntPtr subInfo);
 
     [DllImport("cab32.dll")]
-    public static extern int CabGetArcFileName(nint harc, System.Text.StringBuilder buffer, int size);
+    public static extern int CabGetArcFileName(IntPtr harc, System.Text.StringBuilder buffer, int size);
 
     [DllImport("cab32.dll")]
-    public static extern uint CabGetArcFileSize(nint harc);
+    public static extern uint CabGetArcFileSize(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern uint CabGetArcOriginalSize(nint harc);
+    public static extern uint CabGetArcOriginalSize(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern uint CabGetArcCompressedSize(nint harc);
+    public static extern uint CabGetArcCompressedSize(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern uint CabGetArcReadSize(nint harc);
+    public static extern uint CabGetArcReadSize(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern ushort CabGetArcRatio(nint harc);
+    public static extern ushort CabGetArcRatio(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern ushort CabGetArcDate(nint harc);
+    public static extern ushort CabGetArcDate(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern ushort CabGetArcTime(nint harc);
+    public static extern ushort CabGetArcTime(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern uint CabGetArcOSType(nint harc);
+    public static extern uint CabGetArcOSType(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern SFXType CabIsSFXFile(nint harc);
+    public static extern SFXType CabIsSFXFile(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern int CabGetFileName(nint harc, System.Text.StringBuilder buffer, int size);
+    public static extern int CabGetFileName(IntPtr harc, System.Text.StringBuilder buffer, int size);
 
     [DllImport("cab32.dll")]
-    public static extern int CabGetMethod(nint harc, System.Text.StringBuilder buffer, int size);
+    public static extern int CabGetMethod(IntPtr harc, System.Text.StringBuilder buffer, int size);
 
     [DllImport("cab32.dll")]
-    public static extern uint CabGetOriginalSize(nint harc);
+    public static extern uint CabGetOriginalSize(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern uint CabGetCompressedSize(nint harc);
+    public static extern uint CabGetCompressedSize(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern ushort CabGetRatio(nint harc);
+    public static extern ushort CabGetRatio(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern ushort CabGetDate(nint harc);
+    public static extern ushort CabGetDate(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern ushort CabGetTime(nint harc);
+    public static extern ushort CabGetTime(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern uint CabGetWriteTime(nint harc);
+    public static extern uint CabGetWriteTime(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern uint CabGetAccessTime(nint harc);
+    public static extern uint CabGetAccessTime(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern uint CabGetCreateTime(nint harc);
+    public static extern uint CabGetCreateTime(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern uint CabGetCRC(nint harc);
+    public static extern uint CabGetCRC(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern int CabGetAttribute(nint harc);
+    public static extern int CabGetAttribute(IntPtr harc);
 
     [DllImport("cab32.dll")]
-    public static extern uint CabGetOSType(nint harc);
+    public static extern uint CabGetOSType(IntPtr harc);
     #endregion
 
     public override ushort GetVersion()
@@ -172,10 +173,10 @@ public class Cab32 : Archiver
     }
 
     /// <summary>
-    /// Uses the nint overload of Cab, so the caller owns the output buffer and size must not exceed
+    /// Uses the IntPtr overload of Cab, so the caller owns the output buffer and size must not exceed
     /// the memory it points to.
     /// </summary>
-    public override Result ExecCommand(nint hwnd, string cmdLine, nint output, uint size)
+    public override Result ExecCommand(IntPtr hwnd, string cmdLine, IntPtr output, uint size)
     {
         return Cab(hwnd, cmdLine, output, size);
     }
@@ -194,12 +195,12 @@ public class Cab32 : Archiver
     /// The returned handle is the harc passed to the find and Get* members, and must be released
     /// with CloseArchive once enumeration ends.
     /// </summary>
-    public override nint OpenArchive(nint hwnd, string fileName, OpenMode mode)
+    public override IntPtr OpenArchive(IntPtr hwnd, string fileName, OpenMode mode)
     {
         return CabOpenArchive(hwnd, fileName, mode);
     }
 
-    public override int CloseArchive(nint harc)
+    public override int CloseArchive(IntPtr harc)
     {
         return CabCloseArchive(harc);
     }
@@ -208,7 +209,7 @@ public class Cab32 : Archiver
     /// Forwards the pointer form of CabFindFirst, so subInfo must point to memory large enough for
     /// one IndividualInfo record, or the native code writes past it.
     /// </summary>
-    public override Result FindFirst(nint harc, string wildName, nint subInfo)
+    public override Result FindFirst(IntPtr harc, string wildName, IntPtr subInfo)
     {
         return CabFindFirst(harc, wildName, subInfo);
     }
@@ -217,7 +218,7 @@ public class Cab32 : Archiver
     /// Only meaningful after FindFirst on the same harc; each call advances the library's search
     /// position for that handle.
     /// </summary>
-    public override Result FindNext(nint harc, nint subInfo)
+    public override Result FindNext(IntPtr harc, IntPtr subInfo)
     {
         return CabFindNext(harc, subInfo);
     }
@@ -226,7 +227,7 @@ public class Cab32 : Archiver
     /// Reports on the entry last found by FindFirst or FindNext on harc; size should match the
     /// StringBuilder's capacity so the name fits.
     /// </summary>
-    public override int GetFileName(nint harc, System.Text.StringBuilder buffer, int size)
+    public override int GetFileName(IntPtr harc, System.Text.StringBuilder buffer, int size)
     {
         return CabGetFileName(harc, buffer, size);
     }
@@ -234,7 +235,7 @@ public class Cab32 : Archiver
     /// <summary>
     /// Size comes back as uint, so entries of 4 GiB or more cannot be represented here.
     /// </summary>
-    public override uint GetOriginalSize(nint harc)
+    public override uint GetOriginalSize(IntPtr harc)
     {
         return CabGetOriginalSize(harc);
     }
@@ -243,17 +244,17 @@ public class Cab32 : Archiver
     /// Write, create and access times are returned as raw uint values with no conversion, so
     /// callers must decode them themselves.
     /// </summary>
-    public override uint GetWriteTime(nint harc)
+    public override uint GetWriteTime(IntPtr harc)
     {
         return CabGetWriteTime(harc);
     }
 
-    public override uint GetCreateTime(nint harc)
+    public override uint GetCreateTime(IntPtr harc)
     {
         return CabGetCreateTime(harc);
     }
 
-    public override uint GetAccessTime(nint harc)
+    public override uint GetAccessTime(IntPtr harc)
     {
         return CabGetAccessTime(harc);
     }

@@ -60,7 +60,7 @@ namespace CommonArchivers
 		/// marshaler supplied.
 		/// </summary>
 		[DllImport("tar32.dll")]
-		public static extern Result	Tar(nint hwnd, string cmdLine,							// Tar
+		public static extern Result	Tar(IntPtr hwnd, string cmdLine,							// Tar
 			StringBuilder output, uint size);
 
 		/// <summary>
@@ -68,8 +68,8 @@ namespace CommonArchivers
 		/// its own unmanaged block. The size must then describe that block.
 		/// </summary>
 		[DllImport("tar32.dll")]
-		public static extern Result	Tar(nint hwnd, string cmdLine,							// Tar(オーバーロード)
-			nint output, uint size);
+		public static extern Result	Tar(IntPtr hwnd, string cmdLine,							// Tar(オーバーロード)
+			IntPtr output, uint size);
 	
 		[DllImport("tar32.dll")]
 		public static extern bool TarCheckArchive(string fileName, CheckMode mode);				// TarCheckArchive
@@ -81,11 +81,11 @@ namespace CommonArchivers
 		public static extern bool TarQueryFunctionList(IsarcFuncNo funcNo);						// TarQueryFunctionList
 
 		[DllImport("tar32.dll")]
-		public static extern bool TarConfigDialog(nint hwnd, StringBuilder comBuffer,			// TarConfigDialog
+		public static extern bool TarConfigDialog(IntPtr hwnd, StringBuilder comBuffer,			// TarConfigDialog
 			ConfigMode mode);
 
 		[DllImport("tar32.dll")]
-		public static extern bool TarSetOwnerWindow(nint hwnd);									// TarSetOwnerWindow
+		public static extern bool TarSetOwnerWindow(IntPtr hwnd);									// TarSetOwnerWindow
 
 		[DllImport("tar32.dll")]
 		public static extern bool TarClearOwnerWindow();										// TarClearOwnerWindow
@@ -96,29 +96,29 @@ namespace CommonArchivers
 		/// reclaim it while the library still calls it.
 		/// </summary>
 		[DllImport("tar32.dll")]
-		public static extern bool TarSetOwnerWindowEx(nint hwnd,									// TarSetOwnerWindowEx
+		public static extern bool TarSetOwnerWindowEx(IntPtr hwnd,									// TarSetOwnerWindowEx
 			ArchiverProc arcProc);
 
 		[DllImport("tar32.dll")]
-		public static extern bool TarKillOwnerWindowEx(nint hwnd);								// TarKillOwnerWindowEx
+		public static extern bool TarKillOwnerWindowEx(IntPtr hwnd);								// TarKillOwnerWindowEx
 	
 		/// <summary>
 		/// The returned handle is the harc argument of every per-archive and per-entry getter
 		/// below. Each handle that is opened should be passed to TarCloseArchive exactly once.
 		/// </summary>
 		[DllImport("tar32.dll")]
-		public static extern nint TarOpenArchive(nint hwnd,									// TarOpenArchive
+		public static extern IntPtr TarOpenArchive(IntPtr hwnd,									// TarOpenArchive
 			string fileName, OpenMode mode);
 
 		[DllImport("tar32.dll")]
-		public static extern int TarCloseArchive(nint harc);									// TarCloseArchive
+		public static extern int TarCloseArchive(IntPtr harc);									// TarCloseArchive
 
 		/// <summary>
 		/// The ref overload fills a managed IndividualInfo in place. Its field layout must match
 		/// the native structure exactly.
 		/// </summary>
 		[DllImport("tar32.dll")]
-		public static extern Result	TarFindFirst(nint harc, string wildName,						// TarFindFirst
+		public static extern Result	TarFindFirst(IntPtr harc, string wildName,						// TarFindFirst
 			ref IndividualInfo subInfo);
 
 		/// <summary>
@@ -126,17 +126,17 @@ namespace CommonArchivers
 		/// IndividualInfo, or zero.
 		/// </summary>
 		[DllImport("tar32.dll")]
-		public static extern Result	TarFindFirst(nint harc, string wildName,						// TarFindFirst(オーバーロード)
-			nint subInfo);
+		public static extern Result	TarFindFirst(IntPtr harc, string wildName,						// TarFindFirst(オーバーロード)
+			IntPtr subInfo);
 
 		[DllImport("tar32.dll")]
-		public static extern Result	TarFindNext(nint harc, ref IndividualInfo subInfo);			// TarFindNext
+		public static extern Result	TarFindNext(IntPtr harc, ref IndividualInfo subInfo);			// TarFindNext
 
 		[DllImport("tar32.dll")]
-		public static extern Result	TarFindNext(nint harc, nint subInfo);							// TarFindNext(オーバーロード)(Cでは実際は使用不可)
+		public static extern Result	TarFindNext(IntPtr harc, IntPtr subInfo);							// TarFindNext(オーバーロード)(Cでは実際は使用不可)
 
 		[DllImport("tar32.dll")]
-		public static extern int TarGetArcFileName(nint harc,									// TarGetArcFileName
+		public static extern int TarGetArcFileName(IntPtr harc,									// TarGetArcFileName
 			StringBuilder buffer, int size);
 
 		/// <summary>
@@ -144,78 +144,78 @@ namespace CommonArchivers
 		/// in this return type.
 		/// </summary>
 		[DllImport("tar32.dll")]
-		public static extern uint TarGetArcFileSize(nint harc);								// TarGetArcFileSize
+		public static extern uint TarGetArcFileSize(IntPtr harc);								// TarGetArcFileSize
 
 		[DllImport("tar32.dll")]
-		public static extern uint TarGetArcOriginalSize(nint harc);							// TarGetArcOriginalSize
+		public static extern uint TarGetArcOriginalSize(IntPtr harc);							// TarGetArcOriginalSize
 
 		[DllImport("tar32.dll")]
-		public static extern uint TarGetArcCompressedSize(nint harc);							// TarGetArcCompressedSize
+		public static extern uint TarGetArcCompressedSize(IntPtr harc);							// TarGetArcCompressedSize
 
 		[DllImport("tar32.dll")]
-		public static extern uint TarGetArcReadSize(nint harc);								// TarGetArcReadSize
+		public static extern uint TarGetArcReadSize(IntPtr harc);								// TarGetArcReadSize
 
 		[DllImport("tar32.dll")]
-		public static extern ushort TarGetArcRatio(nint harc);								// TarGetArcRatio
+		public static extern ushort TarGetArcRatio(IntPtr harc);								// TarGetArcRatio
 
 		/// <summary>
 		/// Date and time come back as separate 16-bit words, so each must be decoded separately.
 		/// </summary>
 		[DllImport("tar32.dll")]
-		public static extern ushort TarGetArcDate(nint harc);									// TarGetArcDate
+		public static extern ushort TarGetArcDate(IntPtr harc);									// TarGetArcDate
 
 		[DllImport("tar32.dll")]
-		public static extern ushort TarGetArcTime(nint harc);									// TarGetArcTime
+		public static extern ushort TarGetArcTime(IntPtr harc);									// TarGetArcTime
 
 		[DllImport("tar32.dll")]
-		public static extern uint TarGetArcOSType(nint harc);									// TarGetArcOSType
+		public static extern uint TarGetArcOSType(IntPtr harc);									// TarGetArcOSType
 
 		[DllImport("tar32.dll")]
-		public static extern SFXType TarIsSFXFile(nint harc);									// TarIsSFXFile
+		public static extern SFXType TarIsSFXFile(IntPtr harc);									// TarIsSFXFile
 
 		[DllImport("tar32.dll")]
-		public static extern int TarGetFileName(nint harc,										// TarGetFileName
+		public static extern int TarGetFileName(IntPtr harc,										// TarGetFileName
 			StringBuilder buffer, int size);
 
 		[DllImport("tar32.dll")]
-		public static extern int TarGetMethod(nint harc,										// TarGetMethod
+		public static extern int TarGetMethod(IntPtr harc,										// TarGetMethod
 			StringBuilder buffer, int size);
 
 		[DllImport("tar32.dll")]
-		public static extern uint TarGetOriginalSize(nint harc);								// TarGetOriginalSize
+		public static extern uint TarGetOriginalSize(IntPtr harc);								// TarGetOriginalSize
 
 		[DllImport("tar32.dll")]
-		public static extern uint TarGetCompressedSize(nint harc);							// TarGetCompressedSize
+		public static extern uint TarGetCompressedSize(IntPtr harc);							// TarGetCompressedSize
 
 		[DllImport("tar32.dll")]
-		public static extern ushort TarGetRatio(nint harc);									// TarGetRatio
+		public static extern ushort TarGetRatio(IntPtr harc);									// TarGetRatio
 
 		[DllImport("tar32.dll")]
-		public static extern ushort TarGetDate(nint harc);									// TarGetDate
+		public static extern ushort TarGetDate(IntPtr harc);									// TarGetDate
 
 		[DllImport("tar32.dll")]
-		public static extern ushort TarGetTime(nint harc);									// TarGetTime
+		public static extern ushort TarGetTime(IntPtr harc);									// TarGetTime
 
 		/// <summary>
 		/// Per-entry times are 32-bit values, unlike the separate 16-bit date and time words above.
 		/// </summary>
 		[DllImport("tar32.dll")]
-		public static extern uint TarGetWriteTime(nint harc);									// TarGetWriteTime
+		public static extern uint TarGetWriteTime(IntPtr harc);									// TarGetWriteTime
 
 		[DllImport("tar32.dll")]
-		public static extern uint TarGetAccessTime(nint harc);									// TarGetAccessTime
+		public static extern uint TarGetAccessTime(IntPtr harc);									// TarGetAccessTime
 
 		[DllImport("tar32.dll")]
-		public static extern uint TarGetCreateTime(nint harc);								// TarGetCreateTime
+		public static extern uint TarGetCreateTime(IntPtr harc);								// TarGetCreateTime
 
 		[DllImport("tar32.dll")]
-		public static extern uint TarGetCRC(nint harc);										// TarGetCRC
+		public static extern uint TarGetCRC(IntPtr harc);										// TarGetCRC
 
 		[DllImport("tar32.dll")]
-		public static extern int TarGetAttribute(nint harc);									// TarGetAttribute
+		public static extern int TarGetAttribute(IntPtr harc);									// TarGetAttribute
 
 		[DllImport("tar32.dll")]
-		public static extern uint TarGetOSType(nint harc);									// TarGetOSType
+		public static extern uint TarGetOSType(IntPtr harc);									// TarGetOSType
 
 		#endregion
 
@@ -235,8 +235,8 @@ namespace CommonArchivers
 		/// Always routes through the pointer overload of Tar, so output and size follow the rules
 		/// of that overload.
 		/// </summary>
-		public override Result ExecCommand(nint hwnd, string cmdLine,					// ExecCommand
-			nint output, uint size)
+		public override Result ExecCommand(IntPtr hwnd, string cmdLine,					// ExecCommand
+			IntPtr output, uint size)
 		{
 			
 			return Tar(hwnd, cmdLine, output, size);
@@ -252,12 +252,12 @@ namespace CommonArchivers
 			return TarGetFileCount(arcFile);
 		}
 
-		public override nint OpenArchive( nint hwnd, string fileName, OpenMode mode )
+		public override IntPtr OpenArchive( IntPtr hwnd, string fileName, OpenMode mode )
 		{
 			return TarOpenArchive(hwnd, fileName, mode);
 		}
 
-		public override int CloseArchive( nint harc )
+		public override int CloseArchive( IntPtr harc )
 		{
 			return TarCloseArchive(harc);
 		}
@@ -267,42 +267,42 @@ namespace CommonArchivers
 		/// large enough for IndividualInfo. They work on a handle from OpenArchive that has not yet
 		/// been closed.
 		/// </summary>
-		public override Result FindFirst( nint harc, string wildName,	 // FindFirst
-			nint subInfo)
+		public override Result FindFirst( IntPtr harc, string wildName,	 // FindFirst
+			IntPtr subInfo)
 		{
 			return TarFindFirst(harc, wildName, subInfo);
 		}
 
-		public override Result FindNext( nint harc, nint subInfo )		 	// FindNext
+		public override Result FindNext( IntPtr harc, IntPtr subInfo )		 	// FindNext
 		{
 			// Call only after FindFirst on the same handle. Its result decides whether the walk
 			// through the entries continues.
 			return TarFindNext(harc, subInfo);
 		}
 
-		public override int GetFileName( nint harc, // GetFileName
+		public override int GetFileName( IntPtr harc, // GetFileName
 			StringBuilder buffer, int size)
 		{
 			// The size argument must not exceed buffer.Capacity.
 			return TarGetFileName(harc, buffer, size);
 		}
 
-		public override uint GetOriginalSize( nint harc )
+		public override uint GetOriginalSize( IntPtr harc )
 		{
 			return TarGetOriginalSize(harc);
 		}
 
-		public override uint GetWriteTime( nint harc )						// GetWriteTime
+		public override uint GetWriteTime( IntPtr harc )						// GetWriteTime
 		{
 			return TarGetWriteTime(harc);
 		}
 
-		public override uint GetCreateTime( nint harc )						// GetCreateTime
+		public override uint GetCreateTime( IntPtr harc )						// GetCreateTime
 		{
 			return TarGetCreateTime(harc);
 		}
 
-		public override uint GetAccessTime( nint harc )
+		public override uint GetAccessTime( IntPtr harc )
 		{
 			return TarGetAccessTime(harc);
 		}

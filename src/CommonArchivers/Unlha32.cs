@@ -48,7 +48,7 @@ namespace CommonArchivers
 		/// StringBuilder's capacity.
 		/// </summary>
 		[DllImport("unlha32.dll")]
-		public static extern Result Unlha(nint hwnd,										// int					Unlha( HWND hwnd, LPCSTR cmdLine, LPSTR output, DWORD size);
+		public static extern Result Unlha(IntPtr hwnd,										// int					Unlha( HWND hwnd, LPCSTR cmdLine, LPSTR output, DWORD size);
 			string cmdLine,
 			StringBuilder output,
 			uint size);
@@ -58,9 +58,9 @@ namespace CommonArchivers
 		/// whose length is given in size.
 		/// </summary>
 		[DllImport("unlha32.dll")]
-		public static extern Result Unlha(nint hwnd,										// int					Unlha( HWND hwnd, LPCSTR cmdLine, LPSTR output, DWORD size);
+		public static extern Result Unlha(IntPtr hwnd,										// int					Unlha( HWND hwnd, LPCSTR cmdLine, LPSTR output, DWORD size);
 			string cmdLine,
-			nint output,
+			IntPtr output,
 			uint size);
 
 		[DllImport("unlha32.dll")]
@@ -74,12 +74,12 @@ namespace CommonArchivers
 		public static extern bool UnlhaQueryFunctionList(IsarcFuncNo funcNo);				// bool					UnlhaQueryFunctionList(int funcNo);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaConfigDialog(nint hwnd,							// bool					UnlhaConfigDialog( HWND hwnd, LPSTR comBuffer, int mode);
+		public static extern bool UnlhaConfigDialog(IntPtr hwnd,							// bool					UnlhaConfigDialog( HWND hwnd, LPSTR comBuffer, int mode);
 			StringBuilder comBuffer,
 			ConfigMode mode);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaSetOwnerWindow(nint hwnd);							// bool					UnlhaSetOwnerWindow( HWND hwnd);
+		public static extern bool UnlhaSetOwnerWindow(IntPtr hwnd);							// bool					UnlhaSetOwnerWindow( HWND hwnd);
 
 		[DllImport("unlha32.dll")]
 		public static extern bool UnlhaClearOwnerWindow();									// bool					UnlhaClearOwnerWindow();
@@ -89,26 +89,26 @@ namespace CommonArchivers
 		/// because native code keeps calling it after this call returns.
 		/// </summary>
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaSetOwnerWindowEx(nint hwnd,							// bool					UnlhaSetOwnerWindowEx( HWND hwnd, ArchiverProc arcProc);
+		public static extern bool UnlhaSetOwnerWindowEx(IntPtr hwnd,							// bool					UnlhaSetOwnerWindowEx( HWND hwnd, ArchiverProc arcProc);
 			ArchiverProc arcProc);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaKillOwnerWindowEx(nint hwnd);						// bool					UnlhaKillOwnerWindowEx( HWND hwnd);
+		public static extern bool UnlhaKillOwnerWindowEx(IntPtr hwnd);						// bool					UnlhaKillOwnerWindowEx( HWND hwnd);
 
 		/// <summary>
 		/// The 64 variant also receives structSize, so the library knows how large a structure the
 		/// callback side expects.
 		/// </summary>
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaSetOwnerWindowEx64(nint hwnd,						// bool					UnlhaSetOwnerWindowEx64( HWND hwnd, ArchiverProc arcProc, DWORD structSize);
+		public static extern bool UnlhaSetOwnerWindowEx64(IntPtr hwnd,						// bool					UnlhaSetOwnerWindowEx64( HWND hwnd, ArchiverProc arcProc, DWORD structSize);
 			ArchiverProc arcProc,
 			uint structSize);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaKillOwnerWindowEx64(nint hwnd);						// bool					UnlhaKillOwnerWindowEx64( HWND hwnd);
+		public static extern bool UnlhaKillOwnerWindowEx64(IntPtr hwnd);						// bool					UnlhaKillOwnerWindowEx64( HWND hwnd);
 
 		[DllImport("unlha32.dll")]
-		public static extern nint UnlhaOpenArchive(nint hwnd,								// HARC					UnlhaOpenArchive( HWND hwnd, LPCSTR fileName, int mode);
+		public static extern IntPtr UnlhaOpenArchive(IntPtr hwnd,								// HARC					UnlhaOpenArchive( HWND hwnd, LPCSTR fileName, int mode);
 			string fileName,
 			OpenMode mode);
 
@@ -117,49 +117,49 @@ namespace CommonArchivers
 		/// The handle it returns is closed with UnlhaCloseArchive in the same way.
 		/// </summary>
 		[DllImport("unlha32.dll")]
-		public static extern nint UnlhaOpenArchive2(nint hwnd,							// HARC					UnlhaOpenArchive2( HWND hwnd, LPCSTR fileName, int mode, LPCSTR option);
+		public static extern IntPtr UnlhaOpenArchive2(IntPtr hwnd,							// HARC					UnlhaOpenArchive2( HWND hwnd, LPCSTR fileName, int mode, LPCSTR option);
 			string fileName,
 			OpenMode mode,
 			string option);
 
 		[DllImport("unlha32.dll")]
-		public static extern int UnlhaCloseArchive(nint harc);								// int					UnlhaCloseArchive( HARC harc);
+		public static extern int UnlhaCloseArchive(IntPtr harc);								// int					UnlhaCloseArchive( HARC harc);
 
 		/// <summary>
 		/// The ref overload needs an IndividualInfo whose layout matches the native structure. The
 		/// pointer overload that follows needs zero or a block at least that large.
 		/// </summary>
 		[DllImport("unlha32.dll")]
-		public static extern Result UnlhaFindFirst(nint harc,								// int					UnlhaFindFirst( HARC harc, LPCSTR wildName, INDIVIDUALINFO* subInfo);
+		public static extern Result UnlhaFindFirst(IntPtr harc,								// int					UnlhaFindFirst( HARC harc, LPCSTR wildName, INDIVIDUALINFO* subInfo);
 			string wildName,
 			ref IndividualInfo subInfo);
 
 		[DllImport("unlha32.dll")]
-		public static extern Result UnlhaFindFirst(nint harc,								// int					UnlhaFindFirst( HARC harc, LPCSTR wildName, INDIVIDUALINFO* subInfo);
+		public static extern Result UnlhaFindFirst(IntPtr harc,								// int					UnlhaFindFirst( HARC harc, LPCSTR wildName, INDIVIDUALINFO* subInfo);
 			string wildName,
-			nint subInfo);
+			IntPtr subInfo);
 
 		[DllImport("unlha32.dll")]
-		public static extern Result UnlhaFindNext(nint harc,								// int					UnlhaFindNext( HARC harc, INDIVIDUALINFO *subInfo);
+		public static extern Result UnlhaFindNext(IntPtr harc,								// int					UnlhaFindNext( HARC harc, INDIVIDUALINFO *subInfo);
 			ref IndividualInfo subInfo);
 
 		[DllImport("unlha32.dll")]
-		public static extern Result UnlhaFindNext(nint harc,								// int					UnlhaFindNext( HARC harc, INDIVIDUALINFO *subInfo);(オーバーロード)
-			nint subInfo);
+		public static extern Result UnlhaFindNext(IntPtr harc,								// int					UnlhaFindNext( HARC harc, INDIVIDUALINFO *subInfo);(オーバーロード)
+			IntPtr subInfo);
 
 		[DllImport("unlha32.dll")]
-		public static extern int UnlhaGetArcFileName(nint harc,							// int					UnlhaGetArcFileName( HARC harc, LPCSTR buffer, int size);
+		public static extern int UnlhaGetArcFileName(IntPtr harc,							// int					UnlhaGetArcFileName( HARC harc, LPCSTR buffer, int size);
 			StringBuilder buffer,
 			int size);
 
 		[DllImport("unlha32.dll")]
-		public static extern uint UnlhaGetArcFileSize(nint harc);							// DWORD				UnlhaGetArcFileSize( HARC harc);
+		public static extern uint UnlhaGetArcFileSize(IntPtr harc);							// DWORD				UnlhaGetArcFileSize( HARC harc);
 
 		[DllImport("unlha32.dll")]
-		public static extern uint UnlhaGetArcOriginalSize(nint harc);						// DWORD				UnlhaGetArcOriginalSize( HARC harc);
+		public static extern uint UnlhaGetArcOriginalSize(IntPtr harc);						// DWORD				UnlhaGetArcOriginalSize( HARC harc);
 
 		[DllImport("unlha32.dll")]
-		public static extern uint UnlhaGetArcCompressedSize(nint harc);					// DWORD				UnlhaGetArcCompressedSize( HARC harc);
+		public static extern uint UnlhaGetArcCompressedSize(IntPtr harc);					// DWORD				UnlhaGetArcCompressedSize( HARC harc);
 
 		/// <summary>
 		/// The Ex size getters report 64-bit sizes through an out ulong, so archives beyond the 4
@@ -167,28 +167,28 @@ namespace CommonArchivers
 		/// out value should be read only when it is true.
 		/// </summary>
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetArcFileSizeEx(nint harc, out ulong size);		// bool					UnlhaGetArcFileSizeEx( HARC harc, PULARGE_INTEGER size);
+		public static extern bool UnlhaGetArcFileSizeEx(IntPtr harc, out ulong size);		// bool					UnlhaGetArcFileSizeEx( HARC harc, PULARGE_INTEGER size);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetArcOriginalSizeEx(nint harc, out ulong size);	// bool					UnlhaGetArcOriginalSizeEx( HARC harc, PULARGE_INTEGER size);
+		public static extern bool UnlhaGetArcOriginalSizeEx(IntPtr harc, out ulong size);	// bool					UnlhaGetArcOriginalSizeEx( HARC harc, PULARGE_INTEGER size);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetArcCompressedSizeEx(nint harc, out ulong size);	// bool					UnlhaGetArcCompressedSizeEx( HARC harc, PULARGE_INTEGER size);
+		public static extern bool UnlhaGetArcCompressedSizeEx(IntPtr harc, out ulong size);	// bool					UnlhaGetArcCompressedSizeEx( HARC harc, PULARGE_INTEGER size);
 
 		[DllImport("unlha32.dll")]
-		public static extern uint UnlhaGetArcReadSize(nint harc);							// DWORD				UnlhaGetArcReadSize( HARC harc);
+		public static extern uint UnlhaGetArcReadSize(IntPtr harc);							// DWORD				UnlhaGetArcReadSize( HARC harc);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetArcReadSizeEx(nint harc, out ulong size);		// bool					UnlhaGetArcReadSizeEx( HARC harc, PULARGE_INTEGER size);
+		public static extern bool UnlhaGetArcReadSizeEx(IntPtr harc, out ulong size);		// bool					UnlhaGetArcReadSizeEx( HARC harc, PULARGE_INTEGER size);
 
 		[DllImport("unlha32.dll")]
-		public static extern ushort UnlhaGetArcRatio(nint harc);							// WORD					UnlhaGetArcRatio( HARC harc);
+		public static extern ushort UnlhaGetArcRatio(IntPtr harc);							// WORD					UnlhaGetArcRatio( HARC harc);
 
 		[DllImport("unlha32.dll")]
-		public static extern ushort UnlhaGetArcDate(nint harc);							// WORD					UnlhaGetArcDate( HARC harc);
+		public static extern ushort UnlhaGetArcDate(IntPtr harc);							// WORD					UnlhaGetArcDate( HARC harc);
 
 		[DllImport("unlha32.dll")]
-		public static extern ushort UnlhaGetArcTime(nint harc);							// WORD					UnlhaGetArcTime( HARC harc);
+		public static extern ushort UnlhaGetArcTime(IntPtr harc);							// WORD					UnlhaGetArcTime( HARC harc);
 
 		/// <summary>
 		/// FILETIME and long overloads of the same entry point. Both are 8 bytes, so either view
@@ -196,131 +196,131 @@ namespace CommonArchivers
 		/// convenient.
 		/// </summary>
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetArcWriteTimeEx(nint harc,						// bool					UnlhaGetArcWriteTimeEx( HARC harc, LONGLONG *lastWriteTime);
+		public static extern bool UnlhaGetArcWriteTimeEx(IntPtr harc,						// bool					UnlhaGetArcWriteTimeEx( HARC harc, LONGLONG *lastWriteTime);
 			out FILETIME lastWriteTime);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetArcWriteTimeEx(nint harc,						// bool					UnlhaGetArcWriteTimeEx( HARC harc, LONGLONG *lastWriteTime);
+		public static extern bool UnlhaGetArcWriteTimeEx(IntPtr harc,						// bool					UnlhaGetArcWriteTimeEx( HARC harc, LONGLONG *lastWriteTime);
 			out long lastWriteTime);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetArcCreateTimeEx(nint harc,						// bool					UnlhaGetArcCreateTimeEx( HARC harc, LONGLONG *creationTime);
+		public static extern bool UnlhaGetArcCreateTimeEx(IntPtr harc,						// bool					UnlhaGetArcCreateTimeEx( HARC harc, LONGLONG *creationTime);
 			out FILETIME creationTime);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetArcCreateTimeEx(nint harc,						// bool					UnlhaGetArcCreateTimeEx( HARC harc, LONGLONG *creationTime);
+		public static extern bool UnlhaGetArcCreateTimeEx(IntPtr harc,						// bool					UnlhaGetArcCreateTimeEx( HARC harc, LONGLONG *creationTime);
 			out long creationTime);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetArcAccessTimeEx(nint harc,						// bool					UnlhaGetArcAccessTimeEx( HARC harc, LONGLONG *lastAccessTime);
+		public static extern bool UnlhaGetArcAccessTimeEx(IntPtr harc,						// bool					UnlhaGetArcAccessTimeEx( HARC harc, LONGLONG *lastAccessTime);
 			out FILETIME lastAccessTime);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetArcAccessTimeEx(nint harc,						// bool					UnlhaGetArcAccessTimeEx( HARC harc, LONGLONG *lastAccessTime);
+		public static extern bool UnlhaGetArcAccessTimeEx(IntPtr harc,						// bool					UnlhaGetArcAccessTimeEx( HARC harc, LONGLONG *lastAccessTime);
 			out long lastAccessTime);
 
 		[DllImport("unlha32.dll")]
-		public static extern uint UnlhaGetArcOSType(nint harc);							// DWORD				UnlhaGetArcOSType( HARC harc);
+		public static extern uint UnlhaGetArcOSType(IntPtr harc);							// DWORD				UnlhaGetArcOSType( HARC harc);
 
 		/// <summary>
 		/// The int return is read directly as the SFXType enum, so the enum's values must match
 		/// what the library returns.
 		/// </summary>
 		[DllImport("unlha32.dll")]
-		public static extern SFXType UnlhaIsSFXFile(nint harc);							// int					UnlhaIsSFXFile( HARC harc);
+		public static extern SFXType UnlhaIsSFXFile(IntPtr harc);							// int					UnlhaIsSFXFile( HARC harc);
 
 		[DllImport("unlha32.dll")]
-		public static extern int UnlhaGetFileName(nint harc,								// int					UnlhaGetFileName( HARC harc, LPSTR buffer, int size);
+		public static extern int UnlhaGetFileName(IntPtr harc,								// int					UnlhaGetFileName( HARC harc, LPSTR buffer, int size);
 			StringBuilder buffer,
 			int size);
 
 		[DllImport("unlha32.dll")]
-		public static extern int UnlhaGetMethod(nint harc,									// int					UnlhaGetMethod( HARC harc, LPSTR buffer, int size);
+		public static extern int UnlhaGetMethod(IntPtr harc,									// int					UnlhaGetMethod( HARC harc, LPSTR buffer, int size);
 			StringBuilder buffer,
 			int size);
 
 		[DllImport("unlha32.dll")]
-		public static extern uint UnlhaGetOriginalSize(nint harc);							// DWORD				UnlhaGetOriginalSize( HARC harc);
+		public static extern uint UnlhaGetOriginalSize(IntPtr harc);							// DWORD				UnlhaGetOriginalSize( HARC harc);
 
 		[DllImport("unlha32.dll")]
-		public static extern uint UnlhaGetCompressedSize(nint harc);						// DWORD				UnlhaGetCompressedSize( HARC harc);
+		public static extern uint UnlhaGetCompressedSize(IntPtr harc);						// DWORD				UnlhaGetCompressedSize( HARC harc);
 
 		/// <summary>
 		/// 64-bit counterparts of the uint per-entry sizes, for entries that overflow 32 bits.
 		/// </summary>
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetOriginalSizeEx(nint harc, out ulong size);		// bool					UnlhaGetOriginalSizeEx( HARC harc, PULARGE_INTEGER size);
+		public static extern bool UnlhaGetOriginalSizeEx(IntPtr harc, out ulong size);		// bool					UnlhaGetOriginalSizeEx( HARC harc, PULARGE_INTEGER size);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetCompressedSizeEx(nint harc, out ulong size);	// bool					UnlhaGetCompressedSizeEx( HARC harc, PULARGE_INTEGER size);
+		public static extern bool UnlhaGetCompressedSizeEx(IntPtr harc, out ulong size);	// bool					UnlhaGetCompressedSizeEx( HARC harc, PULARGE_INTEGER size);
 
 		[DllImport("unlha32.dll")]
-		public static extern ushort UnlhaGetRatio(nint harc);								// WORD					UnlhaGetRatio( HARC harc);
+		public static extern ushort UnlhaGetRatio(IntPtr harc);								// WORD					UnlhaGetRatio( HARC harc);
 
 		[DllImport("unlha32.dll")]
-		public static extern ushort UnlhaGetDate(nint harc);								// WORD					UnlhaGetDate( HARC harc);
+		public static extern ushort UnlhaGetDate(IntPtr harc);								// WORD					UnlhaGetDate( HARC harc);
 
 		[DllImport("unlha32.dll")]
-		public static extern ushort UnlhaGetTime(nint harc);								// WORD					UnlhaGetTime( HARC harc);
+		public static extern ushort UnlhaGetTime(IntPtr harc);								// WORD					UnlhaGetTime( HARC harc);
 
 		[DllImport("unlha32.dll")]
-		public static extern uint UnlhaGetWriteTime(nint harc);							// DWORD				UnlhaGetWriteTime( HARC harc);
+		public static extern uint UnlhaGetWriteTime(IntPtr harc);							// DWORD				UnlhaGetWriteTime( HARC harc);
 
 		[DllImport("unlha32.dll")]
-		public static extern uint UnlhaGetAccessTime(nint harc);							// DWORD				UnlhaGetAccessTime( HARC harc);
+		public static extern uint UnlhaGetAccessTime(IntPtr harc);							// DWORD				UnlhaGetAccessTime( HARC harc);
 
 		[DllImport("unlha32.dll")]
-		public static extern uint UnlhaGetCreateTime(nint harc);							// DWORD				UnlhaGetCreateTime( HARC harc);
+		public static extern uint UnlhaGetCreateTime(IntPtr harc);							// DWORD				UnlhaGetCreateTime( HARC harc);
 
 		/// <summary>
 		/// Each time getter has a FILETIME overload and a long overload that share one 8-byte
 		/// native out parameter.
 		/// </summary>
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetWriteTimeEx(nint harc,							// bool					UnlhaGetWriteTimeEx( HARC harc, LONGLONG *lastWriteTime);
+		public static extern bool UnlhaGetWriteTimeEx(IntPtr harc,							// bool					UnlhaGetWriteTimeEx( HARC harc, LONGLONG *lastWriteTime);
 			out FILETIME lastWriteTime);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetWriteTimeEx(nint harc,							// bool					UnlhaGetWriteTimeEx( HARC harc, LONGLONG *lastWriteTime);
+		public static extern bool UnlhaGetWriteTimeEx(IntPtr harc,							// bool					UnlhaGetWriteTimeEx( HARC harc, LONGLONG *lastWriteTime);
 			out long lastWriteTime);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetCreateTimeEx(nint harc,							// bool					UnlhaGetCreateTimeEx( HARC harc, LONGLONG *creationTime);
+		public static extern bool UnlhaGetCreateTimeEx(IntPtr harc,							// bool					UnlhaGetCreateTimeEx( HARC harc, LONGLONG *creationTime);
 			out FILETIME creationTime);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetCreateTimeEx(nint harc,							// bool					UnlhaGetCreateTimeEx( HARC harc, LONGLONG *creationTime);
+		public static extern bool UnlhaGetCreateTimeEx(IntPtr harc,							// bool					UnlhaGetCreateTimeEx( HARC harc, LONGLONG *creationTime);
 			out long creationTime);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetAccessTimeEx(nint harc,							// bool					UnlhaGetAccessTimeEx( HARC harc, LONGLONG *lastAccessTime);
+		public static extern bool UnlhaGetAccessTimeEx(IntPtr harc,							// bool					UnlhaGetAccessTimeEx( HARC harc, LONGLONG *lastAccessTime);
 			out FILETIME lastAccessTime);
 
 		[DllImport("unlha32.dll")]
-		public static extern bool UnlhaGetAccessTimeEx(nint harc,							// bool					UnlhaGetAccessTimeEx( HARC harc, LONGLONG *lastAccessTime);
+		public static extern bool UnlhaGetAccessTimeEx(IntPtr harc,							// bool					UnlhaGetAccessTimeEx( HARC harc, LONGLONG *lastAccessTime);
 			out long lastAccessTime);
 
 		[DllImport("unlha32.dll")]
-		public static extern uint UnlhaGetCRC(nint harc);									// DWORD				UnlhaGetCRC( HARC harc);
+		public static extern uint UnlhaGetCRC(IntPtr harc);									// DWORD				UnlhaGetCRC( HARC harc);
 
 		[DllImport("unlha32.dll")]
-		public static extern int UnlhaGetAttribute(nint harc);								// int					UnlhaGetAttribute( HARC harc);
+		public static extern int UnlhaGetAttribute(IntPtr harc);								// int					UnlhaGetAttribute( HARC harc);
 
 		[DllImport("unlha32.dll")]
-		public static extern uint UnlhaGetOSType(nint harc);								// UINT					UnlhaGetOSType( HARC harc);
+		public static extern uint UnlhaGetOSType(IntPtr harc);								// UINT					UnlhaGetOSType( HARC harc);
 
 		[DllImport("unlha32.dll")]
 		public static extern ushort UnlhaGetSubVersion();									// WORD					UnlhaGetSubVersion();
 
 		[DllImport("unlha32.dll")]
-		public static extern int UnlhaExtractMem(nint hwndParent, string cmdLine,				// int					UnlhaExtractMem( HWND hwndParent, LPCSTR cmdLine, LPBYTE buffer, DWORD size, time_t* time, WORD* attr, DWORD* writeSize);
+		public static extern int UnlhaExtractMem(IntPtr hwndParent, string cmdLine,				// int					UnlhaExtractMem( HWND hwndParent, LPCSTR cmdLine, LPBYTE buffer, DWORD size, time_t* time, WORD* attr, DWORD* writeSize);
 			[Out] byte[] buffer, uint size,
 			out long time,
 			out ushort attr,
 			out uint writeSize);
 
 		[DllImport("unlha32.dll")]
-		public static extern int UnlhaCompressMem(nint hwndParent, string cmdLine,				// int					UnlhaCompressMem( HWND hwndParent, LPCSTR cmdLine, LPBYTE buffer, DWORD size, time_t* time, WORD* attr, DWORD* writeSize);
+		public static extern int UnlhaCompressMem(IntPtr hwndParent, string cmdLine,				// int					UnlhaCompressMem( HWND hwndParent, LPCSTR cmdLine, LPBYTE buffer, DWORD size, time_t* time, WORD* attr, DWORD* writeSize);
 			[In, Out] byte[] buffer, uint size,
 			ref long time,
 			ref ushort attr,
@@ -374,8 +374,8 @@ namespace CommonArchivers
 		/// Delegates to the pointer overload of Unlha, so output may be zero or an unmanaged block
 		/// whose length is given in size.
 		/// </summary>
-		public override Result ExecCommand(nint hwnd, string cmdLine,				// ExecCommand
-			nint output, uint size)
+		public override Result ExecCommand(IntPtr hwnd, string cmdLine,				// ExecCommand
+			IntPtr output, uint size)
 		{
 			return Unlha(hwnd, cmdLine, output, size);
 		}
@@ -390,12 +390,12 @@ namespace CommonArchivers
 			return UnlhaGetFileCount(arcFile);
 		}
 
-		public override nint OpenArchive( nint hwnd, string fileName, OpenMode mode )
+		public override IntPtr OpenArchive( IntPtr hwnd, string fileName, OpenMode mode )
 		{
 			return UnlhaOpenArchive(hwnd, fileName, mode);
 		}
 
-		public override int CloseArchive( nint harc )
+		public override int CloseArchive( IntPtr harc )
 		{
 			return UnlhaCloseArchive(harc);
 		}
@@ -404,42 +404,42 @@ namespace CommonArchivers
 		/// Uses the pointer overloads of FindFirst and FindNext. The caller owns the subInfo
 		/// memory, which must be zero or large enough for IndividualInfo.
 		/// </summary>
-		public override Result FindFirst( nint harc, string wildName, // FindFirst
-			nint subInfo)
+		public override Result FindFirst( IntPtr harc, string wildName, // FindFirst
+			IntPtr subInfo)
 		{
 			return UnlhaFindFirst(harc, wildName, subInfo);
 		}
 
-		public override Result FindNext( nint harc, nint subInfo )	// FindNext
+		public override Result FindNext( IntPtr harc, IntPtr subInfo )	// FindNext
 		{
 			return UnlhaFindNext(harc, subInfo);
 		}
 
-		public override int GetFileName( nint harc,					// GetFileName
+		public override int GetFileName( IntPtr harc,					// GetFileName
 			StringBuilder buffer, int size)
 		{
 			// The size passed here must not exceed buffer.Capacity.
 			return UnlhaGetFileName(harc, buffer, size);
 		}
 
-		public override uint GetOriginalSize( nint harc )
+		public override uint GetOriginalSize( IntPtr harc )
 		{
 			// Returns the 32-bit size, so an entry over 4 GB cannot be represented here. The Ex
 			// getters return the full 64-bit value.
 			return UnlhaGetOriginalSize(harc);
 		}
 
-		public override uint GetWriteTime( nint harc )				// GetWriteTime
+		public override uint GetWriteTime( IntPtr harc )				// GetWriteTime
 		{
 			return UnlhaGetWriteTime(harc);
 		}
 
-		public override uint GetCreateTime( nint harc )				// GetCreateTime
+		public override uint GetCreateTime( IntPtr harc )				// GetCreateTime
 		{
 			return UnlhaGetCreateTime(harc);
 		}
 
-		public override uint GetAccessTime( nint harc )
+		public override uint GetAccessTime( IntPtr harc )
 		{
 			return UnlhaGetAccessTime(harc);
 		}
