@@ -1,7 +1,7 @@
 namespace Norvitix
 {
 	/// <summary>
-	/// 詳細表示の比較状態（値はステータスイメージの番号）
+	/// 一覧と詳細表示の比較状態（値はステータスイメージの番号）
 	/// </summary>
 	public enum eCompareStatus
 	{
